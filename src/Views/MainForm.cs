@@ -169,14 +169,13 @@ namespace ActiveReports_Viewer.Views
 
       string fieldNameUP = (filenameNoExtension + filenameExtension).ToUpper();
       string fn;
-      string String1 = "*" + filenameExtension;
 
-      string[] files = Directory.GetFiles(innPrefix, String1);
+      // Every file is listed, as a pattern's case matters off Windows. Names are compared
+      // case-insensitively, and the full name must match.
+      string[] files = Directory.GetFiles(innPrefix);
       foreach (string filepath in files)
       {
         fn = Path.GetFileName(filepath);
-        // Names are compared case-insensitively, and the full name must match. On Windows "*.xml"
-        // also returns files like "a.xmlx", and this comparison filters them out.
         if ((fn.Length > 0) && (fn.ToUpper().CompareTo(fieldNameUP) == 0))
         {
           return filepath;
@@ -1099,7 +1098,7 @@ namespace ActiveReports_Viewer.Views
       {
         try
         {
-          m_image = Image.FromFile(pic_path);
+          m_image = Image.FromFile(Path.GetFullPath(pic_path));
         }
         catch (OutOfMemoryException)
         {

@@ -8,7 +8,7 @@ namespace ActiveReports_Viewer.Views
 	/// </summary>
 	public class regUTIL : System.Windows.Forms.Form
 	{
-		const string AR_REGISTRY_KEY = "Software\\CNC Software, Inc.\\Reports";
+		protected const string AR_REGISTRY_KEY = "Software\\CNC Software, Inc.\\Reports";
 
 		string m_dorriria_reports_folder;
 		string m_reports_folder;

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+/// <summary>
+/// Drives the program's forms: private members by reflection, and modal windows answered on a timer.
+/// </summary>
+static class Ui
+{
+    const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+
+    public static T Get<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, Any).GetValue(target);
+    }
+
+    public static void Set(object target, string name, object value)
+    {
+        target.GetType().GetField(name, Any).SetValue(target, value);
+    }
+
+    public static object Call(object target, string name, params object[] args)
+    {
+        MethodInfo method = target.GetType().GetMethods(Any).First(m => m.Name == name && m.GetParameters().Length == args.Length
+            && m.GetParameters().Select((p, i) => args[i] == null || p.ParameterType.IsInstanceOfType(args[i])).All(ok => ok));
+        try
+        {
+            return method.Invoke(target, args);
+        }
+        catch (TargetInvocationException ex)
+        {
+            throw ex.InnerException;
+        }
+    }
+
+    /// <summary>
+    /// Runs action; each modal window that it opens is handed to answer (closed when answer is
+    /// null or returns false), and the text of each is returned: a message box's message, else
+    /// the window's title.
+    /// </summary>
+    public static List<string> Modal(Action action, Func<Form, bool> answer = null)
+    {
+        var texts = new List<string>();
+        var handled = new HashSet<Form>();
+        var timer = new Timer { Interval = 100 };
+        timer.Tick += delegate
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            {
+                if (!form.Modal || !form.Visible || !handled.Add(form)) continue;
+                FieldInfo message = form.GetType().GetField("msgbox_text", Any);
+                texts.Add(message != null ? (string)message.GetValue(form) : form.Text);
+                if (answer == null || !answer(form)) form.Close();
+            }
+        };
+        timer.Start();
+        try
+        {
+            action();
+        }
+        finally
+        {
+            timer.Dispose();
+        }
+        return texts;
+    }
+}
