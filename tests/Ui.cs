@@ -11,14 +11,21 @@ static class Ui
 {
     const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
 
+    static FieldInfo Field(Type type, string name)
+    {
+        FieldInfo field = null;
+        for (; field == null && type != null; type = type.BaseType) field = type.GetField(name, Any | BindingFlags.DeclaredOnly);
+        return field;
+    }
+
     public static T Get<T>(object target, string name)
     {
-        return (T)target.GetType().GetField(name, Any).GetValue(target);
+        return (T)Field(target.GetType(), name).GetValue(target);
     }
 
     public static void Set(object target, string name, object value)
     {
-        target.GetType().GetField(name, Any).SetValue(target, value);
+        Field(target.GetType(), name).SetValue(target, value);
     }
 
     public static object Call(object target, string name, params object[] args)
@@ -50,7 +57,7 @@ static class Ui
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
                 if (!form.Modal || !form.Visible || !handled.Add(form)) continue;
-                FieldInfo message = form.GetType().GetField("msgbox_text", Any);
+                FieldInfo message = Field(form.GetType(), "msgbox_text");
                 texts.Add(message != null ? (string)message.GetValue(form) : form.Text);
                 if (answer == null || !answer(form)) form.Close();
             }
@@ -65,5 +72,20 @@ static class Ui
             timer.Dispose();
         }
         return texts;
+    }
+}
+
+static class Dialogs
+{
+    /// <summary>
+    /// Answers an open or save dialog with path; false for any other window.
+    /// </summary>
+    public static bool Choose(Form form, string path)
+    {
+        var dialog = form.GetType().Name == "DialogForm" ? Ui.Get<FileDialog>(form, "owner") : null;
+        if (dialog == null) return false;
+        Ui.Get<ComboBox>(dialog, "fileNameComboBox").Text = path;
+        Ui.Get<Button>(dialog, "openSaveButton").PerformClick();
+        return true;
     }
 }

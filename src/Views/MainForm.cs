@@ -82,6 +82,7 @@ namespace ActiveReports_Viewer.Views
       // A folder is added only to a bare file name and only when prefix is not empty. The suffix
       // is added only when there is no extension. Example: ("rep", "C:\R", ".rpx") gives
       // "C:\R\rep.rpx", while "D:\x\rep.rdf" is returned as is.
+      // The result is matched to the disk through OnDisk.
       if (Path.GetDirectoryName(filename).Length == 0)
       {
         if (prefix.Length > 0)
@@ -102,7 +103,36 @@ namespace ActiveReports_Viewer.Views
         fn += suffix;
       }
 
-      return fn;
+      return OnDisk(fn);
+    }
+
+    /// <summary>
+    /// The path as it stands on disk, its folders and name matched without regard to case as on
+    /// Windows, so that the lower-cased names made here are found elsewhere too. A path that
+    /// matches nothing is returned as it is.
+    /// </summary>
+    private static string OnDisk(string path)
+    {
+      string folder = Path.GetDirectoryName(path);
+      if (File.Exists(path) || Directory.Exists(path) || string.IsNullOrEmpty(folder))
+      {
+        return path;
+      }
+
+      folder = OnDisk(folder);
+      string name = Path.GetFileName(path);
+      if (Directory.Exists(folder))
+      {
+        foreach (string entry in Directory.GetFileSystemEntries(folder))
+        {
+          if (string.Equals(Path.GetFileName(entry), name, StringComparison.OrdinalIgnoreCase))
+          {
+            return entry;
+          }
+        }
+      }
+
+      return path;
     }
 
     #endregion Public Attributes
@@ -1492,11 +1522,11 @@ namespace ActiveReports_Viewer.Views
 
           string rdfName = Path.GetFileNameWithoutExtension(rpxFilepath);
 
-          report_name = rpxFilepath.ToLower();
+          report_name = rpxFilepath;
 
           try
           {
-            bool rptTest = Path.GetExtension(report_name).CompareTo(".rpx") == 0;
+            bool rptTest = Path.GetExtension(report_name).ToLower().CompareTo(".rpx") == 0;
             var doc = new SectionDocument();
 
             if (rptTest)
