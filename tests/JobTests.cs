@@ -1,6 +1,9 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using ActiveReports_Viewer.Classes;
 using ActiveReports_Viewer.Views;
 using GrapeCity.ActiveReports.Document;
 using Xunit;
@@ -112,5 +115,180 @@ public class JobTests : ReportsTest
         Assert.Equal(new[] { "a", "b (no picture)", "c" }, lines.Select(line => line.Text));
         Assert.Single(lines[0].Images);
         Assert.Single(lines[2].Images);
+    }
+
+    [Fact]
+    public void J7_XmlDataIsSearchedForThenAskedForOnce()
+    {
+        const string detail = "<Detail Name=\"Detail\"><TextBox Name=\"Tool\" DataField=\"@name\"/><SubReport Name=\"Sub\" ReportName=\"-Lost\"/></Detail>";
+        Layout("Moved.rpx", "<Detail Name=\"Detail\"><TextBox Name=\"Tool\" DataField=\"@name\"/></Detail>", "//Tool", "C:\\Jobs\\job1.xml");
+        Layout("Lost.rpx", detail, "//Tool", "lost.xml");
+        Layout("-Lost.rpx", "<Detail Name=\"Detail\"><TextBox Name=\"Holder\" DataField=\"@name\"/></Detail>", "//Holder", "lost.xml");
+        MainForm form = Main();
+
+        Assert.Empty(Ui.Modal(() => Menu(form, "mnuReports", "Moved").PerformClick()));
+        Assert.Equal(new[] { "Flat endmill", "Ball endmill" }, Lines(Views(form).Single()));
+
+        var texts = Ui.Modal(() => Menu(form, "mnuReports", "Lost").PerformClick(), dialog => Dialogs.Choose(dialog, Path.Combine(Folder, "XML", "job1.xml")));
+        Assert.Equal(new[] { "LOST.XML\n(file not found)", "Open..." }, texts);
+        Assert.Equal(new[] { "Flat endmill", "BT40 collet chuck", "Ball endmill", "BT40 collet chuck" }, Lines(Views(form).Last()));
+
+        Assert.Equal(2, Ui.Modal(() => Menu(form, "mnuReports", "Lost").PerformClick()).Count);
+        Assert.Equal(2, Views(form).Length);
+    }
+
+    [Fact]
+    public void J8_FaultyLayoutsAreNamedAndNotShown()
+    {
+        Layout("NoSource.rpx", "<Detail Name=\"Detail\"><Label Name=\"A\" Text=\"a\"/></Detail>", source: null);
+        Layout("NoPattern.rpx", "<Detail Name=\"Detail\"><Label Name=\"A\" Text=\"a\"/></Detail>", "");
+        Layout("NoDetail.rpx", "<Detail Name=\"DETAIL\"><Label Name=\"A\" Text=\"a\"/></Detail>");
+        Layout("Empty.rpx", "<Detail Name=\"Detail\"/>");
+        MainForm form = Main();
+
+        foreach (var fault in new[] { "NoSource", "(no data source)", "NoPattern", "(no pattern)", "NoDetail", "Detail", "Empty", "(no controls)" }
+            .Select((text, i) => new { text, i }).GroupBy(x => x.i / 2, x => x.text))
+        {
+            Assert.Equal(new[] { fault.Last() }, Ui.Modal(() => Menu(form, "mnuReports", fault.First()).PerformClick()));
+        }
+        Assert.Empty(Views(form));
+    }
+
+    [Fact]
+    public void J9_RunDialogRunsTheChosenReportsAndKeepsTheChoices()
+    {
+        File.WriteAllText(Path.Combine(Folder, "XML", "job2.xml"), "<Job><Tool number=\"7\" name=\"Drill\"/><Holder name=\"ER32\"/></Job>");
+        MainForm form = Main();
+
+        Ui.Modal(() => Menu(form, "mnuFileRun").PerformClick(), dialog =>
+        {
+            Ui.Get<CheckBox>(dialog, "sht_CHECK").Checked = true;
+            Ui.Get<CheckBox>(dialog, "use_CHECK").Checked = true;
+            Ui.Get<CheckBox>(dialog, "xml_CHECK").Checked = true;
+            Ui.Get<TextBox>(dialog, "xml_EDIT").Text = Path.Combine(Folder, "XML", "job2.xml");
+            Ui.Get<Button>(dialog, "bttnOK").PerformClick();
+            return true;
+        });
+
+        Assert.Equal(new[] { "Setup", "Tool List" }, Views(form).Select(view => view.Text));
+        Assert.Equal(new[] { "Tool 7 Drill" }, Lines(Views(form)[0]));
+        Assert.Equal(new[] { "Drill (no picture)", "Holder ER32" }, Lines(Views(form)[1]));
+
+        var checks = new bool[0];
+        Ui.Modal(() => Menu(Main(), "mnuFileRun").PerformClick(), dialog =>
+        {
+            checks = new[] { "sht_CHECK", "prt_CHECK", "sst_CHECK", "use_CHECK", "xml_CHECK" }.Select(name => Ui.Get<CheckBox>(dialog, name).Checked).ToArray();
+            return false;
+        });
+        Assert.Equal(new[] { true, false, false, true, true }, checks);
+    }
+
+    [Fact]
+    public void J10_MarginsAreEditedStoredAndApplied()
+    {
+        var shown = new string[0];
+        RunDialog run = null;
+        MainForm form = Main();
+
+        Ui.Modal(() => Menu(form, "mnuFileRun").PerformClick(), dialog =>
+        {
+            var margins = dialog as MarginDialog;
+            if (margins == null)
+            {
+                run = (RunDialog)dialog;
+                Ui.Get<CheckBox>(run, "sht_CHECK").Checked = true;
+                run.BeginInvoke((MethodInvoker)(() => Ui.Get<Button>(run, "sht_MARGINS").PerformClick()));
+                return true;
+            }
+            shown = new[] { "mTop", "mLeft", "mRight", "mBottom", "mGutter" }.Select(name => Ui.Get<TextBox>(margins, name).Text).ToArray();
+            Ui.Get<TextBox>(margins, "mLeft").Text = "0.5";
+            Ui.Get<TextBox>(margins, "mRight").Text = "-2";
+            Ui.Get<TextBox>(margins, "mGutter").Text = "x";
+            Ui.Get<Button>(margins, "bttnOK").PerformClick();
+            run.BeginInvoke((MethodInvoker)(() => Ui.Get<Button>(run, "bttnOK").PerformClick()));
+            return true;
+        });
+
+        Assert.Equal(new[] { "1.0", "1.0", "1.0", "1.0", "0.0" }, shown);
+        Assert.Equal("0.5", Stored("SHT_Margins.left"));
+        var document = Ui.Get<SectionDocument>(Views(form).Single(), "doc");
+        Assert.Equal(new[] { 1f, 0.5f, 1f, 1f, 0f }, new[] { document.PageSettings.Margins.Top, document.PageSettings.Margins.Left,
+            document.PageSettings.Margins.Right, document.PageSettings.Margins.Bottom, document.PageSettings.Gutter });
+        Assert.Equal(7f, document.PrintWidth);
+    }
+
+    /// <summary>
+    /// Starts the program as its users do, and waits for it to end.
+    /// </summary>
+    void Start(string arguments)
+    {
+        string exe = Path.Combine(Path.GetDirectoryName(new Uri(typeof(JobTests).Assembly.CodeBase).LocalPath), "ActiveReports_Viewer.exe");
+        using (Process program = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments) { UseShellExecute = false, WorkingDirectory = Folder }))
+        {
+            Assert.True(program.WaitForExit(60000));
+        }
+    }
+
+    [Fact]
+    public void J11_CommandLineRunsAndExports()
+    {
+        Directory.CreateDirectory(Path.Combine(Folder, "out"));
+
+        Start("setup[s].rpx job1.xml /pdf /rtf out/job.rtf /x");
+
+        Assert.Contains("(Tool 1 Flat endmill) Tj", File.ReadAllText(Path.Combine(Folder, "TMP", "Setup.pdf")));
+        Assert.Contains("Tool 2 Ball endmill\\par", File.ReadAllText(Path.Combine(Folder, "out", "Setup.rtf")));
+    }
+
+    [Fact]
+    public void J12_PromptedStartFillsTheRunDialog()
+    {
+        var form = new MainForm();
+        Ui.Set(form, "m_prompt", 1);
+        Ui.Get<System.Collections.ArrayList>(form, "m_argList").AddRange(new[] { "tools[p].rpx", "setup[s].rpx" });
+        var combos = new string[0];
+
+        Ui.Modal(() => form.Process_Prompt(true), dialog =>
+        {
+            combos = new[] { "sht", "prt", "sst", "use" }.Select(group => Ui.Get<CheckBox>(dialog, group + "_CHECK").Checked + " " + Ui.Get<ComboBox>(dialog, group + "_COMBO").Text).ToArray();
+            Ui.Get<Button>(dialog, "bttnOK").PerformClick();
+            return true;
+        });
+
+        Assert.Equal(new[] { "True Setup", "True Tools", "False Operations", "False Tool List" }, combos);
+        Assert.Equal(new[] { "Setup", "Tools" }, Views(form).Select(view => view.Text));
+    }
+
+    [Fact]
+    public void J13_BatchFromTheRegistry()
+    {
+        const string atp = Key + "\\ATP";
+        File.WriteAllText(Path.Combine(Folder, "XML", "job2.xml"), "<Job><Tool number=\"7\" name=\"Drill\"/></Job>");
+        Store("rr.x", new[] { "job1", "job2" }, atp);
+        Store("rr.r", new[] { "setup[s]", "tools[p]", "setup[s]" }, atp);
+        Store("rr.t", new[] { "First" }, atp);
+
+        Start("/rr /atp /pdf /x");
+
+        Assert.Equal(new[] { "First.pdf", "Setup.pdf", "Tools.pdf" }, Directory.GetFiles(Path.Combine(Folder, "TMP")).Select(Path.GetFileName).OrderBy(name => name));
+        Assert.Contains("(Tool 7 Drill) Tj", File.ReadAllText(Path.Combine(Folder, "TMP", "Setup.pdf")));
+
+        Store("rr.x", new[] { "job1", "job2" });
+        Store("rr.t", new[] { "Left", "Right" });
+        var form = new MainForm();
+        Ui.Set(form, "m_regrun", true);
+        Ui.Modal(() => form.Process_RegRun_Prompt(), dialog =>
+        {
+            Ui.Get<CheckBox>(dialog, "sht_CHECK").Checked = true;
+            Ui.Get<CheckBox>(dialog, "use_CHECK").Checked = true;
+            Ui.Get<Button>(dialog, "bttnOK").PerformClick();
+            return true;
+        });
+        Assert.Equal(new[] { "Setup[s] (Left)", "Tool List (Left)", "Setup[s] (Right)", "Tool List (Right)" }, Views(form).Select(view => view.Text));
+
+        form = new MainForm();
+        Ui.Set(form, "m_noRun", true);
+        form.Show();
+        Assert.False(Menu(form, "mnuFileRun").Enabled);
     }
 }

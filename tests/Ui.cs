@@ -56,7 +56,7 @@ static class Ui
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
-                if (!form.Modal || !form.Visible || !handled.Add(form)) continue;
+                if (!form.Modal || !form.Visible || !form.IsHandleCreated || !handled.Add(form)) continue;
                 FieldInfo message = Field(form.GetType(), "msgbox_text");
                 texts.Add(message != null ? (string)message.GetValue(form) : form.Text);
                 if (answer == null || !answer(form)) form.Close();

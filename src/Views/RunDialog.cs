@@ -955,7 +955,7 @@ namespace ActiveReports_Viewer.Views
                         m_RegRun_File = Add_Prefix_Suffix(new_rpx, GetXmlDirectory(), ".xml");
 
                         new_rpx = System.IO.Path.GetDirectoryName(m_RegRun_File);
-                        int index = new_rpx.LastIndexOf('\\');
+                        int index = new_rpx.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                         m_RegRun_Folder = new_rpx.Remove(index);
                         xml_EDIT.Text = m_RegRun_Folder;
                         xml_CHECK.Enabled = true;
