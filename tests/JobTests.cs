@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -290,5 +291,93 @@ public class JobTests : ReportsTest
         Ui.Set(form, "m_noRun", true);
         form.Show();
         Assert.False(Menu(form, "mnuFileRun").Enabled);
+    }
+
+    [Fact]
+    public void J14_SaveAsWritesEachFormatAndOffersTheFolderNextTime()
+    {
+        string saved = Path.Combine(Folder, "saved");
+        Directory.CreateDirectory(saved);
+        MainForm form = Main();
+        Menu(form, "mnuReports", "Tool List").PerformClick();
+        ViewForm view = Views(form).Single();
+        var offered = new List<string>();
+
+        foreach (string format in new[] { "RDF", "PDF", "HTM", "RTF", "TXT", "TIF", "XLS" })
+        {
+            string path = Path.Combine(saved, "tools-" + format + "." + format.ToLower());
+            var texts = Ui.Modal(() => Menu(view, "mnu" + format).PerformClick(), dialog =>
+            {
+                FileDialog save = Dialogs.Of(dialog);
+                if (save != null) offered.Add(save.InitialDirectory + "|" + save.FileName);
+                return Dialogs.Choose(dialog, path);
+            });
+            Assert.Equal(new[] { "Save", "File Saved" }, texts);
+            if (format == "TIF")
+            {
+                using (var tiff = System.Drawing.Image.FromFile(path)) Assert.Equal(1056, tiff.Height);
+            }
+            else
+            {
+                Assert.Contains("Flat endmill", File.ReadAllText(path));
+            }
+        }
+        Assert.Equal(Folder + "|Tool List", offered[0]);
+        Assert.Equal(saved + "|tools-RDF", offered[1]);
+        Assert.Equal(saved, Stored("LastPath"));
+        Assert.Equal("tools-XLS", Settings["LastFileName"]);
+
+        Assert.Equal(new[] { "Save" }, Ui.Modal(() => Menu(view, "mnuPDF").PerformClick()));
+        var failed = Ui.Modal(() => Menu(view, "mnuPDF").PerformClick(), dialog => Dialogs.Choose(dialog, Path.Combine(saved, new string('x', 300) + ".pdf")));
+        Assert.Equal(2, failed.Count);
+        Assert.NotEqual("File Saved", failed[1]);
+    }
+
+    [Fact]
+    public void J15_HelpOpensTheMatchingPage()
+    {
+        string log = Path.Combine(Folder, "browser.log");
+        string browser = Path.Combine(Folder, "browser.sh");
+        File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" >> '" + log + "'\n");
+        Process.Start("chmod", "+x " + browser).WaitForExit();
+        Environment.SetEnvironmentVariable("BROWSER", browser);
+        MainForm form = Main();
+        Menu(form, "mnuReports", "Tool List").PerformClick();
+        var run = new RunDialog(false, false, false, new RegDATA());
+        var margins = new MarginDialog();
+        run.Show();
+        margins.Show();
+
+        Menu(form, "mnuHelp").PerformClick();
+        Ui.Get<GrapeCity.ActiveReports.Viewer.Win.Viewer>(Views(form).Single(), "arvMain").Toolbar.ToolStrip.Items.Cast<ToolStripItem>().Last().PerformClick();
+        Ui.Get<Button>(run, "bttnHelp").PerformClick();
+        Ui.Get<Button>(margins, "bttnHelp").PerformClick();
+
+        for (int wait = 0; wait < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < 4); wait++) System.Threading.Thread.Sleep(100);
+        Uri[] uris = File.ReadAllLines(log).Select(uri => new Uri(uri)).ToArray();
+        Assert.All(uris, uri => Assert.Equal("", uri.Host));
+        string[] pages = uris.Select(uri => uri.LocalPath).ToArray();
+        Assert.Equal(new[] { "ActiveReports_Report_Margins.htm", "ActiveReports_Selection.htm", "ActiveReports_Viewer.htm", "ActiveReports_Viewer_Report_Window.htm" },
+            pages.Select(Path.GetFileName).OrderBy(name => name));
+        Assert.All(pages, page => Assert.True(File.Exists(page)));
+    }
+
+    [Fact]
+    public void J16_AboutWindowListAndExit()
+    {
+        MainForm form = Main();
+        Menu(form, "mnuReports", "Tool List").PerformClick();
+
+        Menu(form, "mnuAbout").PerformClick();
+        Assert.Contains("ActiveReports_Viewer", form.OwnedForms.OfType<About>().Single().Controls.OfType<Label>().Single().Text);
+
+        Ui.Call(Menu(form, "mnuWindow"), "PopulateWindowMenu");
+        Assert.Equal(new[] { "&1 Tool List" }, Menu(form, "mnuWindow").MenuItems.Cast<MenuItem>().Select(item => item.Text));
+
+        Settings["LastFileName"] = "tools";
+        Menu(form, "mnuFileExit").PerformClick();
+        Application.DoEvents();
+        Assert.True(form.IsDisposed);
+        Assert.Equal("", Settings["LastFileName"]);
     }
 }

@@ -29,6 +29,15 @@ public abstract class ReportsTest : IDisposable
             File.Copy(file, copy);
         }
         Store("Folder", Folder);
+        Settings["LastFileName"] = "";
+    }
+
+    /// <summary>
+    /// The program's user settings.
+    /// </summary>
+    protected static System.Configuration.ApplicationSettingsBase Settings
+    {
+        get { return (System.Configuration.ApplicationSettingsBase)typeof(MainForm).Assembly.GetType("ActiveReports_Viewer.Properties.Settings").GetProperty("Default").GetValue(null); }
     }
 
     public void Dispose()

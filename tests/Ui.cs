@@ -82,10 +82,18 @@ static class Dialogs
     /// </summary>
     public static bool Choose(Form form, string path)
     {
-        var dialog = form.GetType().Name == "DialogForm" ? Ui.Get<FileDialog>(form, "owner") : null;
+        FileDialog dialog = Of(form);
         if (dialog == null) return false;
         Ui.Get<ComboBox>(dialog, "fileNameComboBox").Text = path;
         Ui.Get<Button>(dialog, "openSaveButton").PerformClick();
         return true;
+    }
+
+    /// <summary>
+    /// The open or save dialog that shows this window, else null.
+    /// </summary>
+    public static FileDialog Of(Form form)
+    {
+        return form.GetType().Name == "DialogForm" ? Ui.Get<FileDialog>(form, "owner") : null;
     }
 }

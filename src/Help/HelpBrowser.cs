@@ -65,7 +65,7 @@ namespace ActiveReports_Viewer.Help
                 }
 
                 string contentPath = string.IsNullOrEmpty(content) ? string.Empty : @"\Content\" + content;
-                var baseDirectory = new Uri(@"file:///" + HelpBrowser.HelpFilePath + contentPath);
+                var baseDirectory = new Uri(@"file://" + HelpBrowser.HelpFilePath + contentPath);
 
                 Process.Start(new ProcessStartInfo(HelpBrowser.DefaultBrowserPath, baseDirectory.AbsoluteUri));
 
