@@ -227,6 +227,7 @@ public class JobTests : ReportsTest
         using (Process program = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments) { UseShellExecute = false, WorkingDirectory = Folder }))
         {
             Assert.True(program.WaitForExit(60000));
+            Assert.Equal(0, program.ExitCode);
         }
     }
 

@@ -2493,10 +2493,11 @@ namespace ActiveReports_Viewer.Views
       m_argList.Clear();
       m_xmlString = "";
 
-      // /x closes the viewer once the queued reports have been opened and exported.
+      // /x closes the viewer once the queued reports have been opened and exported. The close is
+      // posted, as Mono cannot close a form while it is still being shown.
       if (m_exit)
       {
-        Close();
+        BeginInvoke(new MethodInvoker(Close));
       }
     }
 
