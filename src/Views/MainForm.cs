@@ -314,8 +314,8 @@ namespace ActiveReports_Viewer.Views
       }
 
       // Appending "\" lets a file directly inside NST match "\NST\". Example: "C:\R\NST\Job.rpx"
-      // returns 11.
-      string name = (Path.GetDirectoryName(report_name) + "\\").ToUpper();
+      // returns 11. Off Windows the folder comes back with '/', which is turned into '\'.
+      string name = (Path.GetDirectoryName(report_name) + "\\").Replace('/', '\\').ToUpper();
       if (name.Contains("\\NST\\"))
       {
         return 11;

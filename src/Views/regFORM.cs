@@ -43,8 +43,9 @@ namespace ActiveReports_Viewer.Views
 				}
 				foreach (FieldInfo list in typeof(RegRunDATA).GetFields())
 				{
+					// Mono's registry gives an empty entry back as null.
 					string[] v = key.GetValue( "rr." + list.Name ) as string[];
-					if (v != null) ((ArrayList)list.GetValue( m_data.rr )).AddRange( v );
+					if (v != null) foreach (string s in v) ((ArrayList)list.GetValue( m_data.rr )).Add( s ?? "" );
 				}
 			}
 			finally {
