@@ -189,7 +189,6 @@ namespace GrapeCity.ActiveReports.Document.Section
 {
     public enum PageOrientation
     {
-        Default,
         Portrait,
         Landscape
     }

@@ -12,7 +12,6 @@ namespace GrapeCity.Viewer.Common
     [Flags]
     public enum PrintingSettings
     {
-        None = 0,
         UseStandardDialog = 1,
         ShowPrintDialog = 2,
         ShowPrintProgressDialog = 4,
@@ -24,7 +23,6 @@ namespace GrapeCity.Viewer.Common.Model
 {
     public enum ViewType
     {
-        SinglePage,
         Continuous
     }
 }
