@@ -106,9 +106,10 @@ namespace GrapeCity.ActiveReports.Document
         }
 
         /// <summary>
-        /// Draws one page, white, with its text at the margins, at the given dots per inch.
+        /// Draws one page (0 = first) of its lines, white, with its text at the margins, at the given
+        /// dots per inch.
         /// </summary>
-        public void DrawPage(Graphics graphics, int page, float dpi, float top)
+        public void DrawPage(Graphics graphics, int page, List<DocumentLine> lines, float dpi, float top)
         {
             SizeF size = PageSize;
             graphics.FillRectangle(Brushes.White, 0, top, size.Width * dpi, size.Height * dpi);
@@ -117,7 +118,7 @@ namespace GrapeCity.ActiveReports.Document
             float width = (PrintWidth > 0 ? PrintWidth : size.Width - LeftMargin(page) - PageSettings.Margins.Right) * dpi;
             using (var font = new Font(FontFamily.GenericSansSerif, 10 * dpi / 72, GraphicsUnit.Pixel))
             {
-                foreach (DocumentLine line in Pages[page])
+                foreach (DocumentLine line in lines)
                 {
                     float x = left;
                     if (line.Texts.Count > 0)

@@ -141,14 +141,14 @@ namespace GrapeCity.ActiveReports.Export.Image.Tiff.Section
         {
             const float dpi = 96;
             SizeF size = document.PageSize;
-            int count = document.Pages.Count;
+            List<List<DocumentLine>> pages = document.Pages;
             int height = (int)(size.Height * dpi);
-            using (var bitmap = new Bitmap((int)(size.Width * dpi), height * count))
+            using (var bitmap = new Bitmap((int)(size.Width * dpi), height * pages.Count))
             {
                 bitmap.SetResolution(dpi, dpi);
                 using (Graphics graphics = Graphics.FromImage(bitmap))
                 {
-                    for (int page = 0; page < count; page++) document.DrawPage(graphics, page, dpi, page * height);
+                    for (int page = 0; page < pages.Count; page++) document.DrawPage(graphics, page, pages[page], dpi, page * height);
                 }
                 using (Stream stream = File.Create(filePath)) bitmap.Save(stream, ImageFormat.Tiff);
             }

@@ -1,6 +1,7 @@
 // Stand-in for the GrapeCity ActiveReports Windows Forms viewer: a toolbar and the document's pages
 // drawn as white sheets one under another. The sidebar and printing settings are only kept.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using GrapeCity.ActiveReports.Document;
@@ -91,9 +92,9 @@ namespace GrapeCity.ActiveReports.Viewer.Win
         {
             if (document == null) return;
             int height = (int)(document.PageSize.Height * Dpi);
-            int count = document.Pages.Count;
+            List<List<DocumentLine>> lines = document.Pages;
             e.Graphics.TranslateTransform(pages.AutoScrollPosition.X + Gap, pages.AutoScrollPosition.Y);
-            for (int page = 0; page < count; page++) document.DrawPage(e.Graphics, page, Dpi, Gap + page * (height + Gap));
+            for (int page = 0; page < lines.Count; page++) document.DrawPage(e.Graphics, page, lines[page], Dpi, Gap + page * (height + Gap));
         }
     }
 }
