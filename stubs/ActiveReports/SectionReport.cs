@@ -66,13 +66,11 @@ namespace GrapeCity.ActiveReports
             var source = DataSource as XMLDataSource;
             if (source == null) return;
 
-            XmlNodeList records;
             try
             {
                 var data = new XmlDocument();
                 using (Stream stream = File.OpenRead(source.FileURL)) data.Load(stream);
-                records = data.SelectNodes(source.RecordsetPattern);
-                foreach (XmlNode record in records)
+                foreach (XmlNode record in data.SelectNodes(source.RecordsetPattern))
                 {
                     foreach (Section section in Sections)
                     {
