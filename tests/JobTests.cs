@@ -47,19 +47,32 @@ public class JobTests : ReportsTest
     [Fact]
     public void J3_FileOpenRunsALayoutOrShowsADocument()
     {
+        string other = Path.Combine(Folder, "Other");
+        Layout("Other/Extra.rpx", "<Detail Name=\"Detail\"><TextBox Name=\"Tool\" DataField=\"@name\"/></Detail>");
+        var saved = new SectionDocument();
+        saved.Lines.Add(new DocumentLine());
+        saved.Lines[0].Texts.Add("Saved line");
+        saved.Save(Path.Combine(other, "Saved.rdf"));
         MainForm form = Main();
-        string nst = Path.Combine(Folder, "NST");
+        // The menus that the user sees while the new view is up: Mono merges them once, as the
+        // view is activated, and keeps them on the view.
+        MenuItem[] shown = null;
+        form.MdiChildActivate += delegate { shown = shown ?? (form.MergedMenu ?? form.ActiveMdiChild.MergedMenu).MenuItems.Cast<MenuItem>().ToArray(); };
 
-        Ui.Modal(() => Menu(form, "mnuFileOpen").PerformClick(), dialog => Dialogs.Choose(dialog, Path.Combine(nst, "Setup[s].rpx")));
+        Ui.Modal(() => Menu(form, "mnuFileOpen").PerformClick(), dialog => Dialogs.Choose(dialog, Path.Combine(other, "Extra.rpx")));
         ViewForm view = Views(form).Single();
-        Assert.Equal("Setup", view.Text);
-        Assert.Equal(new[] { "Tool 1 Flat endmill", "Tool 2 Ball endmill" }, Lines(view));
-        Assert.Equal(new[] { "Setup" }, Menu(form, "mnuReports").MenuItems.Cast<MenuItem>().Select(item => item.Text));
+        Assert.Equal("Extra", view.Text);
+        Assert.Equal(new[] { "Flat endmill", "Ball endmill" }, Lines(view));
 
-        Ui.Get<SectionDocument>(view, "doc").Save(Path.Combine(nst, "Saved.rdf"));
-        Ui.Modal(() => Menu(form, "mnuFileOpen").PerformClick(), dialog => Dialogs.Choose(dialog, Path.Combine(nst, "Saved.rdf")));
-        Assert.Equal(new[] { "Tool 1 Flat endmill", "Tool 2 Ball endmill" }, Lines(Views(form).Last()));
-        Assert.Equal(new[] { "Saved.rdf" }, Menu(form, "mnuDocuments").MenuItems.Cast<MenuItem>().Select(item => item.Text));
+        // Each of them opens the chosen folder's file.
+        Assert.Empty(Ui.Modal(() => shown.Single(item => item.Text == "&Report Packages").MenuItems.Cast<MenuItem>().Single(item => item.Text == "Extra").PerformClick()));
+        Assert.Equal(new[] { "Flat endmill", "Ball endmill" }, Lines(Views(form).Last()));
+        Assert.Empty(Ui.Modal(() => shown.Single(item => item.Text == "Documents").MenuItems.Cast<MenuItem>().Single(item => item.Text == "Saved.rdf").PerformClick()));
+        Assert.Equal(new[] { "Saved line" }, Lines(Views(form).Last()));
+
+        Ui.Modal(() => Menu(form, "mnuFileOpen").PerformClick(), dialog => Dialogs.Choose(dialog, Path.Combine(other, "Saved.rdf")));
+        Assert.Equal(new[] { "Saved line" }, Lines(Views(form).Last()));
+        Assert.Equal(4, Views(form).Length);
     }
 
     [Fact]
@@ -115,6 +128,7 @@ public class JobTests : ReportsTest
         var lines = Ui.Get<SectionDocument>(Views(form).Single(), "doc").Lines;
         Assert.Equal(new[] { "a", "b (no picture)", "c" }, lines.Select(line => line.Text));
         Assert.Single(lines[0].Images);
+        Assert.Empty(lines[1].Images);
         Assert.Single(lines[2].Images);
     }
 

@@ -1160,6 +1160,10 @@ namespace ActiveReports_Viewer.Views
           pic_iholder.Image = m_image;
         }
       }
+      else if (null != pic_iholder)
+      {
+        pic_iholder.Image = null;
+      }
 
       // true means the controls were found, even when no image could be loaded. Only a missing or
       // wrongly typed control stops the numbered search.
@@ -1683,9 +1687,9 @@ namespace ActiveReports_Viewer.Views
         // The chosen folder becomes the start folder for later Open dialogs and for new views, and
         // both menus are refilled from it.
         m_folder = Path.GetDirectoryName(dlgOpenFile.FileName);
-        Load_Report(dlgOpenFile.FileName, -1);
         LoadDocumentsMenu(m_folder);
         LoadReportsMenu(m_folder);
+        Load_Report(dlgOpenFile.FileName, -1);
       }
     }
 
@@ -1894,7 +1898,7 @@ namespace ActiveReports_Viewer.Views
     {
       string fn;
       fn = ((MenuItem)sender).Text;
-      Load_Report(fn, -1);
+      Load_Report(m_folder + "\\" + fn, -1);
     }
 
     private void mnuReports_Click(object sender, EventArgs e)
@@ -1907,7 +1911,7 @@ namespace ActiveReports_Viewer.Views
       }
 
       string fn = m_rpxList[mnu.Index].ToString();
-      string path = GetReportsDirectory() + "\\" + fn;
+      string path = m_folder + "\\" + fn;
       Load_Report(path, -1);
     }
 
