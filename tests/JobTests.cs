@@ -82,8 +82,10 @@ public class JobTests : ReportsTest
         saved.Lines.Add(new DocumentLine());
         saved.Lines[0].Texts.Add("Saved line");
         saved.Save(Path.Combine(Folder, "Job.rdf"));
+        File.WriteAllText(Path.Combine(Folder, "Cut.rdf"), "<Document><Line>");
         MainForm form = Main();
 
+        Assert.Single(Ui.Modal(() => Menu(form, "mnuDocuments", "Cut.rdf").PerformClick()));
         Menu(form, "mnuDocuments", "Job.rdf").PerformClick();
 
         ViewForm view = Views(form).Single();
@@ -289,7 +291,10 @@ public class JobTests : ReportsTest
         Assert.Equal(new[] { "First.pdf", "Setup.pdf", "Tools.pdf" }, Directory.GetFiles(Path.Combine(Folder, "TMP")).Select(Path.GetFileName).OrderBy(name => name));
         Assert.Contains("(Tool 7 Drill) Tj", File.ReadAllText(Path.Combine(Folder, "TMP", "Setup.pdf")));
 
-        Store("rr.x", new[] { "job1", "job2" });
+        Directory.CreateDirectory(Path.Combine(Folder, "runs"));
+        File.Copy(Path.Combine(Folder, "XML", "job1.xml"), Path.Combine(Folder, "runs", "job1.xml"));
+        Environment.CurrentDirectory = Folder;
+        Store("rr.x", new[] { "runs\\job1", "job2" });
         Store("rr.t", new[] { "Left", "Right" });
         var form = new MainForm();
         Ui.Set(form, "m_regrun", true);
@@ -367,12 +372,13 @@ public class JobTests : ReportsTest
         Ui.Get<GrapeCity.ActiveReports.Viewer.Win.Viewer>(Views(form).Single(), "arvMain").Toolbar.ToolStrip.Items.Cast<ToolStripItem>().Last().PerformClick();
         Ui.Get<Button>(run, "bttnHelp").PerformClick();
         Ui.Get<Button>(margins, "bttnHelp").PerformClick();
+        typeof(MainForm).Assembly.GetType("ActiveReports_Viewer.Help.HelpBrowser").GetMethod("Show").Invoke(null, new object[] { "" });
 
-        for (int wait = 0; wait < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < 4); wait++) System.Threading.Thread.Sleep(100);
+        for (int wait = 0; wait < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < 5); wait++) System.Threading.Thread.Sleep(100);
         Uri[] uris = File.ReadAllLines(log).Select(uri => new Uri(uri)).ToArray();
         Assert.All(uris, uri => Assert.Equal("", uri.Host));
         string[] pages = uris.Select(uri => uri.LocalPath).ToArray();
-        Assert.Equal(new[] { "ActiveReports_Report_Margins.htm", "ActiveReports_Selection.htm", "ActiveReports_Viewer.htm", "ActiveReports_Viewer_Report_Window.htm" },
+        Assert.Equal(new[] { "ActiveReports_Report_Margins.htm", "ActiveReports_Selection.htm", "ActiveReports_Viewer.htm", "ActiveReports_Viewer_Report_Window.htm", "default.htm" },
             pages.Select(Path.GetFileName).OrderBy(name => name));
         Assert.All(pages, page => Assert.True(File.Exists(page)));
     }

@@ -64,7 +64,7 @@ namespace ActiveReports_Viewer.Help
                     return false;
                 }
 
-                string contentPath = string.IsNullOrEmpty(content) ? string.Empty : @"\Content\" + content;
+                string contentPath = string.IsNullOrEmpty(content) ? @"\" + DorririaHtml5HelpFileName : @"\Content\" + content;
                 var baseDirectory = new Uri(@"file://" + HelpBrowser.HelpFilePath + contentPath);
 
                 Process.Start(new ProcessStartInfo(HelpBrowser.DefaultBrowserPath, baseDirectory.AbsoluteUri));

@@ -1441,10 +1441,11 @@ namespace ActiveReports_Viewer.Views
           // the previous subreport's folder.
           prefix = Path.GetDirectoryName(rpxFilepath);
 
-          var tr = XmlReader.Create(rpxFilepath);
           var srptTrg = new SectionReport();
-          srptTrg.LoadLayout(tr);
-          tr.Close();
+          using (var tr = XmlReader.Create(rpxFilepath))
+          {
+            srptTrg.LoadLayout(tr);
+          }
           subreport.Report = srptTrg;
 
           // Each nested subreport is checked the same way, with the same margin set and its own
@@ -1457,23 +1458,27 @@ namespace ActiveReports_Viewer.Views
         catch (ReportException ex)
         {
           // A report error is shown and the remaining subreports are still processed. Any other
-          // exception makes the whole check fail without a message.
+          // exception is shown and makes the whole check fail.
           MessageBox.Show(ex.ToString());
         }
-        catch (OutOfMemoryException)
+        catch (OutOfMemoryException ex)
         {
+          MessageBox.Show(ex.ToString());
           return false;
         }
-        catch (ArgumentNullException)
+        catch (ArgumentNullException ex)
         {
+          MessageBox.Show(ex.ToString());
           return false;
         }
-        catch (ArgumentException)
+        catch (ArgumentException ex)
         {
+          MessageBox.Show(ex.ToString());
           return false;
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+          MessageBox.Show(ex.ToString());
           return false;
         }
       }
@@ -1536,9 +1541,10 @@ namespace ActiveReports_Viewer.Views
             if (rptTest)
             {
               var report = new SectionReport();
-              var tr = XmlReader.Create(report_name);
-              report.LoadLayout(tr);
-              tr.Close();
+              using (var tr = XmlReader.Create(report_name))
+              {
+                report.LoadLayout(tr);
+              }
               if (false == CheckRPT(prefix, report, margin_index))
               {
                 Cursor = saveCursor;
@@ -1611,17 +1617,21 @@ namespace ActiveReports_Viewer.Views
           {
             MessageBox.Show(ex.ToString());
           }
-          catch (OutOfMemoryException)
+          catch (OutOfMemoryException ex)
           {
+            MessageBox.Show(ex.ToString());
           }
-          catch (ArgumentNullException)
+          catch (ArgumentNullException ex)
           {
+            MessageBox.Show(ex.ToString());
           }
-          catch (ArgumentException)
+          catch (ArgumentException ex)
           {
+            MessageBox.Show(ex.ToString());
           }
-          catch (Exception)
+          catch (Exception ex)
           {
+            MessageBox.Show(ex.ToString());
           }
           finally
           {
@@ -1633,17 +1643,21 @@ namespace ActiveReports_Viewer.Views
       {
         MessageBox.Show(ex.ToString());
       }
-      catch (OutOfMemoryException)
+      catch (OutOfMemoryException ex)
       {
+        MessageBox.Show(ex.ToString());
       }
-      catch (ArgumentNullException)
+      catch (ArgumentNullException ex)
       {
+        MessageBox.Show(ex.ToString());
       }
-      catch (ArgumentException)
+      catch (ArgumentException ex)
       {
+        MessageBox.Show(ex.ToString());
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        MessageBox.Show(ex.ToString());
       }
     }
 
@@ -2081,7 +2095,7 @@ namespace ActiveReports_Viewer.Views
           }
 
           string xmlFilename = rfInput.m_data.rr.x[ii].ToString();
-          xmlFilename.Trim();
+          xmlFilename = xmlFilename.Trim();
           string xfi = xmlFilename.ToLower();
           xmlFilename = Add_Prefix_Suffix(xfi, GetXmlDirectory(), ".xml");
 
@@ -2121,7 +2135,7 @@ namespace ActiveReports_Viewer.Views
           }
 
           name = rptName;
-          name.Trim();
+          name = name.Trim();
           string fi = name.ToLower();
           rptName = Add_Prefix_Suffix(fi, GetReportsDirectory(), ".rpx");
 
@@ -2137,11 +2151,11 @@ namespace ActiveReports_Viewer.Views
           srcRpx.Add(rpxFilepath);
 
           fi = Path.GetFileNameWithoutExtension(name);
-          fi.Trim();
+          fi = fi.Trim();
           // rr.t is read at the same position as rr.x. A label longer than one character gives a
           // title like "setup (label)".
           string lbl = rfInput.m_data.rr.t[ii].ToString();
-          lbl.Trim();
+          lbl = lbl.Trim();
           if (lbl.Length > 1)
           {
             string lb2 = fi + " (" + lbl + ")";
@@ -2215,7 +2229,7 @@ namespace ActiveReports_Viewer.Views
       for (int ii = 0; ii < m_regForm.m_data.rr.r.Count; ++ii)
       {
         name = m_regForm.m_data.rr.x[ii].ToString();
-        name.Trim();
+        name = name.Trim();
 
         string xfi = name.ToLower();
         name = Add_Prefix_Suffix(xfi, GetXmlDirectory(), ".xml");
@@ -2231,7 +2245,7 @@ namespace ActiveReports_Viewer.Views
         srcXml.Add(name);
 
         ss = m_regForm.m_data.rr.r[ii].ToString();
-        ss.Trim();
+        ss = ss.Trim();
         string fi = ss.ToLower();
         name = Add_Prefix_Suffix(fi, GetReportsDirectory(), ".rpx");
 
@@ -2247,14 +2261,14 @@ namespace ActiveReports_Viewer.Views
         srcRpx.Add(rpxFilepath);
 
         fi = Path.GetFileNameWithoutExtension(name);
-        fi.Trim();
+        fi = fi.Trim();
         srcLbl.Add(fi);
         // The file-name entry is replaced at once. A label of one character or less leaves it
         // empty, so the title comes from the report name.
         srcLbl[ii] = "";
 
         ss = m_regForm.m_data.rr.t[ii].ToString();
-        ss.Trim();
+        ss = ss.Trim();
         if (ss.Length > 1)
         {
           srcLbl[ii] = ss;

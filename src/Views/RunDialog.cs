@@ -942,9 +942,10 @@ namespace ActiveReports_Viewer.Views
 
                 // Only the first rr.x entry is used. Example: "C:\Runs\A\Job1" is lowercased to
                 // "c:\runs\a\job1", keeps its own folder and gains ".xml", giving file
-                // "c:\runs\a\job1.xml" and folder "c:\runs", the parent of the file's folder. A
-                // bare "Job1" gets the XML directory as prefix instead. The XML tick is re-enabled
-                // but left off, so the box shows the folder.
+                // "c:\runs\a\job1.xml" and folder "c:\runs", the parent of the file's folder; a
+                // relative "a\job1" gives an empty folder. A bare "Job1" gets the XML directory as
+                // prefix instead. The XML tick is re-enabled but left off, so the box shows the
+                // folder.
                 if (m_regData.rr.x.Count > 0)
                 {
                     string new_rpx = m_regData.rr.x[0].ToString();
@@ -956,7 +957,7 @@ namespace ActiveReports_Viewer.Views
 
                         new_rpx = System.IO.Path.GetDirectoryName(m_RegRun_File);
                         int index = new_rpx.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
-                        m_RegRun_Folder = new_rpx.Remove(index);
+                        m_RegRun_Folder = new_rpx.Remove(Math.Max(index, 0));
                         xml_EDIT.Text = m_RegRun_Folder;
                         xml_CHECK.Enabled = true;
                     }

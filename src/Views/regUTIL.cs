@@ -111,8 +111,8 @@ namespace ActiveReports_Viewer.Views
 		}
 
 		/// <summary>
-		/// Returns false if the write throws. m_last_path is not updated, so GetLastPath on this
-		/// instance keeps returning its cached value.
+		/// Returns false if the write throws; else m_last_path is updated, so GetLastPath on this
+		/// instance returns the value just stored.
 		/// </summary>
 		public bool SetLastPath( string value )
 		{
@@ -121,6 +121,7 @@ namespace ActiveReports_Viewer.Views
 			bool okay = true;
 			try {
 				shared_reg_key.SetValue("LastPath", s);
+				m_last_path = s;
 			}
 			catch (Exception) {
 				okay = false;
