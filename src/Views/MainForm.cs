@@ -277,9 +277,7 @@ namespace ActiveReports_Viewer.Views
 
     private int Report_Type1(string report_name)
     {
-      string name = Path.GetDirectoryName(report_name);
       string fn = Path.GetFileNameWithoutExtension(report_name);
-      string ext = Path.GetExtension(report_name);
       // A leading '-' wins over any tag, so "-Tool[s]" is type 0.
       if (fn.Length > 0 && fn[0] == '-')
       {
@@ -338,9 +336,7 @@ namespace ActiveReports_Viewer.Views
     {
       int type = Report_Type1(report_name);
 
-      string name = Path.GetDirectoryName(report_name);
       string fn = Path.GetFileNameWithoutExtension(report_name);
-      string ext = Path.GetExtension(report_name);
 
       string result = report_name;
       // Only the first tag is removed, and the result is trimmed. Example: "Setup [s]" becomes
@@ -903,8 +899,7 @@ namespace ActiveReports_Viewer.Views
         // stored or command-line selection without a dialog.
         if (form1.m_prompt == 1 || form1.m_exit)
         {
-          bool flag = (form1.m_prompt == 1);
-          if (form1.Process_Prompt(flag) == false)
+          if (form1.Process_Prompt(form1.m_prompt == 1) == false)
           {
             return;
           }
@@ -1278,11 +1273,9 @@ namespace ActiveReports_Viewer.Views
         return false;
       }
 
-      var dsType = new XMLDataSource();
-
       // Only a data source of exactly the XMLDataSource type is rebound. Other data sources are
       // left as the layout has them.
-      if (rpt.DataSource.GetType() == dsType.GetType())
+      if (rpt.DataSource.GetType() == typeof(XMLDataSource))
       {
         var rptDataSource = (XMLDataSource)rpt.DataSource;
         // In batch runs m_xmlString replaces the layout's FileURL, so one layout runs against each
@@ -1418,8 +1411,7 @@ namespace ActiveReports_Viewer.Views
         string sr_fn = Path.GetFileNameWithoutExtension(subreport.ReportName);
         if (sr_fn.Length > 0 && sr_fn[0] != '-')
         {
-          string f_name = Path.GetFileNameWithoutExtension(subreport.ReportName);
-          MessageBox.Show("SubReport.ReportName (" + f_name + ") " + m_bad_start, m_warning, MessageBoxButtons.OK,
+          MessageBox.Show("SubReport.ReportName (" + sr_fn + ") " + m_bad_start, m_warning, MessageBoxButtons.OK,
                           MessageBoxIcon.Warning);
         }
 
@@ -1488,9 +1480,8 @@ namespace ActiveReports_Viewer.Views
 
     private string TempName(string Filename, string Ext)
     {
-      string fn = Filename;
       string tmpDir = GetTmpDirectory();
-      return Add_Prefix_Suffix(fn, tmpDir, Ext);
+      return Add_Prefix_Suffix(Filename, tmpDir, Ext);
     }
 
     private void Load_Report(string report_name, int margin_index)
@@ -2158,8 +2149,7 @@ namespace ActiveReports_Viewer.Views
           lbl = lbl.Trim();
           if (lbl.Length > 1)
           {
-            string lb2 = fi + " (" + lbl + ")";
-            srcLbl.Add(lb2);
+            srcLbl.Add(fi + " (" + lbl + ")");
           }
           else
           {
@@ -2176,12 +2166,9 @@ namespace ActiveReports_Viewer.Views
       for (int ii = 0; ii < srcRpx.Count; ++ii)
       {
         int margin_index = (int)m_argMarginIndexList[ii];
-        string lbl = srcLbl[ii].ToString();
-        m_txtString = lbl;
-        string srcXmlName = srcXml[ii].ToString();
-        m_xmlString = srcXmlName;
-        string srcRpxName = srcRpx[ii].ToString();
-        string rpxFilepath = srcRpxName.ToLower();
+        m_txtString = srcLbl[ii].ToString();
+        m_xmlString = srcXml[ii].ToString();
+        string rpxFilepath = srcRpx[ii].ToString().ToLower();
 
         Load_Report(rpxFilepath, margin_index);
       }
@@ -2279,14 +2266,11 @@ namespace ActiveReports_Viewer.Views
       {
         int margin_index = (int)m_argMarginIndexList[ii];
 
-        ss = srcLbl[ii].ToString();
-        m_txtString = ss;
+        m_txtString = srcLbl[ii].ToString();
 
-        name = srcXml[ii].ToString();
-        m_xmlString = name;
+        m_xmlString = srcXml[ii].ToString();
 
-        string srcRpxName = srcRpx[ii].ToString();
-        string rpxFilepath = srcRpxName.ToLower();
+        string rpxFilepath = srcRpx[ii].ToString().ToLower();
 
         Load_Report(rpxFilepath, margin_index);
       }

@@ -230,9 +230,7 @@ namespace ActiveReports_Viewer.Views
         /// </summary>
         int Report_Type(string report_name) // rpt type code (0 = '-', 1 = '[s]', 2 = '[p]', -3 = '[ss]', -1 = other)
         {
-            string parent = System.IO.Path.GetDirectoryName(report_name);
             string name = System.IO.Path.GetFileNameWithoutExtension(report_name);
-            string path = System.IO.Path.GetExtension(report_name);
 
             if (name.Length > 0)
             {
@@ -267,9 +265,7 @@ namespace ActiveReports_Viewer.Views
         string Report_SubName(string report_name) // name without type code
         {
             int report_type = Report_Type(report_name);
-            string parent = System.IO.Path.GetDirectoryName(report_name);
             string name = System.IO.Path.GetFileNameWithoutExtension(report_name);
-            string path = System.IO.Path.GetExtension(report_name);
             string subname = report_name;
 
             if (report_type == 0)

@@ -365,8 +365,7 @@ namespace ActiveReports_Viewer.Views
         /// </summary>
         private bool OverwriteTheFile(string filename)
         {
-            string caption = m_overwrite;
-            DialogResult userAnswer = MessageBox.Show(this, caption, filename, MessageBoxButtons.YesNo);
+            DialogResult userAnswer = MessageBox.Show(this, m_overwrite, filename, MessageBoxButtons.YesNo);
             return (userAnswer == DialogResult.Yes);
         }
 

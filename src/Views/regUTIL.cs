@@ -117,11 +117,10 @@ namespace ActiveReports_Viewer.Views
 		public bool SetLastPath( string value )
 		{
 			RegistryKey shared_reg_key = Registry.CurrentUser.CreateSubKey(AR_REGISTRY_KEY);
-			string s = value;
 			bool okay = true;
 			try {
-				shared_reg_key.SetValue("LastPath", s);
-				m_last_path = s;
+				shared_reg_key.SetValue("LastPath", value);
+				m_last_path = value;
 			}
 			catch (Exception) {
 				okay = false;
