@@ -65,9 +65,9 @@ namespace ActiveReports_Viewer.Help
                 }
 
                 string contentPath = string.IsNullOrEmpty(content) ? @"\" + DorririaHtml5HelpFileName : @"\Content\" + content;
-                var baseDirectory = new Uri(@"file://" + HelpBrowser.HelpFilePath + contentPath);
+                var contentUri = new Uri(@"file://" + HelpBrowser.HelpFilePath + contentPath);
 
-                Process.Start(new ProcessStartInfo(HelpBrowser.DefaultBrowserPath, baseDirectory.AbsoluteUri));
+                Process.Start(new ProcessStartInfo(HelpBrowser.DefaultBrowserPath, contentUri.AbsoluteUri));
 
             }
             catch (ArgumentException )

@@ -197,7 +197,7 @@ namespace ActiveReports_Viewer.Views
         return null;
       }
 
-      string fieldNameUP = (filenameNoExtension + filenameExtension).ToUpper();
+      string filenameUP = (filenameNoExtension + filenameExtension).ToUpper();
       string fn;
 
       // Every file is listed, as a pattern's case matters off Windows. Names are compared
@@ -206,7 +206,7 @@ namespace ActiveReports_Viewer.Views
       foreach (string filepath in files)
       {
         fn = Path.GetFileName(filepath);
-        if ((fn.Length > 0) && (fn.ToUpper().CompareTo(fieldNameUP) == 0))
+        if ((fn.Length > 0) && (fn.ToUpper().CompareTo(filenameUP) == 0))
         {
           return filepath;
         }
@@ -218,10 +218,10 @@ namespace ActiveReports_Viewer.Views
         foreach (string directory in directories)
         {
           // Subfolders are searched depth-first, and the first match wins.
-          string newPrefix = PleaseFindThisFile(directory, fieldNameUP, recursive);
-          if (newPrefix != null)
+          string foundPath = PleaseFindThisFile(directory, filenameUP, recursive);
+          if (foundPath != null)
           {
-            return newPrefix;
+            return foundPath;
           }
         }
       }
@@ -563,7 +563,7 @@ namespace ActiveReports_Viewer.Views
 
     #region Public Methods
 
-    public void LoadReportsMenu(string ds)
+    public void LoadReportsMenu(string folder)
     {
       int index;
       int k;
@@ -574,9 +574,9 @@ namespace ActiveReports_Viewer.Views
 
       mnuReports.MenuItems.Clear();
       m_rpxList.Clear();
-      if (Directory.Exists(ds))
+      if (Directory.Exists(folder))
       {
-        string[] menuList = Directory.GetFiles(ds, "*.rpx");
+        string[] menuList = Directory.GetFiles(folder, "*.rpx");
         // index counts every file, including skipped '-' files, so it stays equal to the file's
         // position in menuList.
         index = -1;
@@ -623,15 +623,15 @@ namespace ActiveReports_Viewer.Views
       }
     }
 
-    public void LoadDocumentsMenu(string ds)
+    public void LoadDocumentsMenu(string folder)
     {
       string fn;
       var sortingArray = new ArrayList();
       int index = 0;
       mnuDocuments.MenuItems.Clear();
-      if (Directory.Exists(ds))
+      if (Directory.Exists(folder))
       {
-        string[] menuList = Directory.GetFiles(ds, "*.rdf");
+        string[] menuList = Directory.GetFiles(folder, "*.rdf");
         foreach (string filepath in menuList)
         {
           fn = Path.GetFileNameWithoutExtension(filepath);
@@ -776,40 +776,40 @@ namespace ActiveReports_Viewer.Views
       string[] args = Environment.GetCommandLineArgs();
       var clean_args = new ArrayList();
       var form1 = new MainForm();
-      string margin_index;
+      string clean_arg;
       string ext;
       string option = "";
 
       foreach (string ss in args)
       {
-        margin_index = ss.Trim().Replace('@', ' ').ToLower();
-        if (margin_index.CompareTo("/atp") == 0)
+        clean_arg = ss.Trim().Replace('@', ' ').ToLower();
+        if (clean_arg.CompareTo("/atp") == 0)
         {
           form1.m_atp = true;
         }
-        else if (margin_index.CompareTo("/pdf") == 0)
+        else if (clean_arg.CompareTo("/pdf") == 0)
         {
           form1.m_pdf = true;
         }
-        else if (margin_index.CompareTo("/rtf") == 0)
+        else if (clean_arg.CompareTo("/rtf") == 0)
         {
           form1.m_rtf = true;
         }
-        else if (margin_index.CompareTo("/rr") == 0)
+        else if (clean_arg.CompareTo("/rr") == 0)
         {
           form1.m_regrun = true;
         }
-        else if (margin_index.CompareTo("/p") == 0)
+        else if (clean_arg.CompareTo("/p") == 0)
         {
           form1.m_prompt = 1;
         }
-        else if (margin_index.CompareTo("/x") == 0)
+        else if (clean_arg.CompareTo("/x") == 0)
         {
           form1.m_exit = true;
         }
         else if (ss[0] != '/')
         {
-          clean_args.Add(margin_index);
+          clean_args.Add(clean_arg);
         }
       }
 
@@ -820,15 +820,15 @@ namespace ActiveReports_Viewer.Views
       // than .pdf, .rtf and .exe, including .xml, is queued in m_argList.
       foreach (object arg in clean_args)
       {
-        margin_index = arg.ToString().ToLower();
+        clean_arg = arg.ToString().ToLower();
         if (option.Length > 0)
         {
           option += " ";
         }
 
-        option += margin_index;
+        option += clean_arg;
 
-        ext = Path.GetExtension(margin_index).ToLower();
+        ext = Path.GetExtension(clean_arg).ToLower();
         if (ext.Length == 0)
         {
           continue;
@@ -836,11 +836,11 @@ namespace ActiveReports_Viewer.Views
 
         if (ext == ".pdf")
         {
-          form1.m_pdf_folder = Path.GetDirectoryName(margin_index);
+          form1.m_pdf_folder = Path.GetDirectoryName(clean_arg);
         }
         else if (ext == ".rtf")
         {
-          form1.m_rtf_folder = Path.GetDirectoryName(margin_index);
+          form1.m_rtf_folder = Path.GetDirectoryName(clean_arg);
         }
         else
         {

@@ -367,13 +367,13 @@ namespace ActiveReports_Viewer.Views
             prt_LIST.Clear();
             prt_COMBO.Items.Clear();
 
-            String nst_dir = GetReportsDirectory() + @"\NPL";
-            if (Directory.Exists(nst_dir))
+            String npl_dir = GetReportsDirectory() + @"\NPL";
+            if (Directory.Exists(npl_dir))
             {
-                string[] nst_file_list = Directory.GetFiles(nst_dir, "*.rpx");
-                foreach (string nst_file_name in nst_file_list)
+                string[] npl_file_list = Directory.GetFiles(npl_dir, "*.rpx");
+                foreach (string npl_file_name in npl_file_list)
                 {
-                    string name = System.IO.Path.GetFileNameWithoutExtension(nst_file_name);
+                    string name = System.IO.Path.GetFileNameWithoutExtension(npl_file_name);
                     if (name.Length > 0)
                     {
                         int report_type = Report_Type(name);
@@ -381,7 +381,7 @@ namespace ActiveReports_Viewer.Views
                         {
                             string subname = Report_SubName(name);
                             prt_COMBO.Items.Add(subname);
-                            prt_LIST.Add(nst_file_name);
+                            prt_LIST.Add(npl_file_name);
                         }
                     }
                 }
@@ -407,14 +407,14 @@ namespace ActiveReports_Viewer.Views
             sst_LIST.Clear();
             sst_COMBO.Items.Clear();
 
-            String nst_dir = GetReportsDirectory() + @"\SST";
+            String sst_dir = GetReportsDirectory() + @"\SST";
 
-            if (Directory.Exists(nst_dir))
+            if (Directory.Exists(sst_dir))
             {
-                string[] nst_file_list = Directory.GetFiles(nst_dir, "*.rpx");
-                foreach (string nst_file_name in nst_file_list)
+                string[] sst_file_list = Directory.GetFiles(sst_dir, "*.rpx");
+                foreach (string sst_file_name in sst_file_list)
                 {
-                    string name = System.IO.Path.GetFileNameWithoutExtension(nst_file_name);
+                    string name = System.IO.Path.GetFileNameWithoutExtension(sst_file_name);
                     if (name.Length > 0)
                     {
                         int report_type = Report_Type(name);
@@ -422,7 +422,7 @@ namespace ActiveReports_Viewer.Views
                         {
                             string subname = Report_SubName(name);
                             sst_COMBO.Items.Add(subname);
-                            sst_LIST.Add(nst_file_name);
+                            sst_LIST.Add(sst_file_name);
                         }
                     }
                 }
@@ -944,16 +944,16 @@ namespace ActiveReports_Viewer.Views
                 // folder.
                 if (m_regData.rr.x.Count > 0)
                 {
-                    string new_rpx = m_regData.rr.x[0].ToString();
-                    string new_rp1 = new_rpx.Trim();
-                    if (new_rp1.Length > 0)
+                    string new_xml = m_regData.rr.x[0].ToString();
+                    string new_xml_trimmed = new_xml.Trim();
+                    if (new_xml_trimmed.Length > 0)
                     {
-                        new_rpx = new_rp1.ToLower();
-                        m_RegRun_File = Add_Prefix_Suffix(new_rpx, GetXmlDirectory(), ".xml");
+                        new_xml = new_xml_trimmed.ToLower();
+                        m_RegRun_File = Add_Prefix_Suffix(new_xml, GetXmlDirectory(), ".xml");
 
-                        new_rpx = System.IO.Path.GetDirectoryName(m_RegRun_File);
-                        int index = new_rpx.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
-                        m_RegRun_Folder = new_rpx.Remove(Math.Max(index, 0));
+                        new_xml = System.IO.Path.GetDirectoryName(m_RegRun_File);
+                        int index = new_xml.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
+                        m_RegRun_Folder = new_xml.Remove(Math.Max(index, 0));
                         xml_EDIT.Text = m_RegRun_Folder;
                         xml_CHECK.Enabled = true;
                     }
@@ -1062,10 +1062,10 @@ namespace ActiveReports_Viewer.Views
             else
             {
                 openFileDialog.FileName = System.IO.Path.GetFileName(xml_EDIT.Text);
-                string parms = System.IO.Path.GetDirectoryName(xml_EDIT.Text);
-                if (Directory.Exists(parms))
+                string new_dir = System.IO.Path.GetDirectoryName(xml_EDIT.Text);
+                if (Directory.Exists(new_dir))
                 {
-                    openFileDialog.InitialDirectory = parms;
+                    openFileDialog.InitialDirectory = new_dir;
                 }
                 else
                 {
