@@ -31,9 +31,9 @@ public class RuleTests : ReportsTest
     public void ReportTypesAndNamesComeFromTheTagThenTheFolder()
     {
         var form = new MainForm();
-        Assert.Equal(new object[] { 0, 1, 2, -3, -1 }, new[] { "-Tool[s]", "Setup [s]", "Plan[p]", "Side [ss]", "Plain" }.Select(name => Ui.Call(form, "Report_Type1", name)));
+        Assert.Equal(new object[] { 0, 1, 2, -3, -1 }, new[] { "-Tool[s]", "Setup [s]", "Plan[p]", "Side [ss]", "Plain" }.Select(name => Ui.Call(form, "Report_Type", name)));
         Assert.Equal(new object[] { 11, 22, 33, 2, -1 }, new[] { "C:\\R\\NST\\Job.rpx", "C:\\R\\NPL\\Job.rpx", "C:\\R\\SST\\Job.rpx", "C:\\R\\NST\\Job[p].rpx", "C:\\R\\NSTX\\Job.rpx" }
-            .Select(name => Ui.Call(form, "Report_Type2", name)));
+            .Select(name => Ui.Call(form, "Report_TypeOrFolder", name)));
         Assert.Equal(new object[] { "Setup", "Tool", "Plan  A", "Side", "Job.rdf" }, new[] { "Setup [s]", "-Tool", "Plan [p] A", "Side[ss]", "Job.rdf" }.Select(name => Ui.Call(form, "Report_SubName", name)));
     }
 

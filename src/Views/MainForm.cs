@@ -275,7 +275,7 @@ namespace ActiveReports_Viewer.Views
       return null;
     }
 
-    private int Report_Type1(string report_name)
+    private int Report_Type(string report_name)
     {
       string fn = Path.GetFileNameWithoutExtension(report_name);
       // A leading '-' wins over any tag, so "-Tool[s]" is type 0.
@@ -302,10 +302,10 @@ namespace ActiveReports_Viewer.Views
       return -1;
     }
 
-    private int Report_Type2(string report_name)
+    private int Report_TypeOrFolder(string report_name)
     {
       // A tag or a leading '-' in the file name takes precedence over the folder.
-      int r = Report_Type1(report_name);
+      int r = Report_Type(report_name);
       if (r != -1)
       {
         return r;
@@ -334,7 +334,7 @@ namespace ActiveReports_Viewer.Views
 
     private string Report_SubName(string report_name)
     {
-      int type = Report_Type1(report_name);
+      int type = Report_Type(report_name);
 
       string fn = Path.GetFileNameWithoutExtension(report_name);
 
@@ -414,7 +414,7 @@ namespace ActiveReports_Viewer.Views
         // The tag limits which subfolders are searched: [s] only NST, [p] only NPL, [ss] only SST.
         // Untagged and '-' names also try MSC. Example: "C:\R\Job[p].rpx" tries C:\R\Job[p].rpx,
         // then C:\R\NPL\Job[p].rpx, then the same two under the reports folder.
-        int type = Report_Type1(rpxFilename);
+        int type = Report_Type(rpxFilename);
         if (type == 0 || type == 1 || type == -1)
         {
           name = pref + "\\NST";
@@ -2322,7 +2322,7 @@ namespace ActiveReports_Viewer.Views
         // Command-line reports are sorted into slots by tag first, then by folder. [s] or NST goes
         // to SHT, [p] or NPL to PRT, [ss] or SST to SST. A later report of the same kind replaces
         // an earlier one.
-        int rpt_type = Report_Type2(rpxFilepath);
+        int rpt_type = Report_TypeOrFolder(rpxFilepath);
         if (rpt_type == 1 || rpt_type == 11)
         {
           new_runit = true;
