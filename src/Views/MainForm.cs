@@ -554,7 +554,7 @@ namespace ActiveReports_Viewer.Views
       Menu = mnuMain;
       Name = "MainForm";
       WindowState = FormWindowState.Maximized;
-      FormClosing += new FormClosingEventHandler(OnViewClosing);
+      FormClosing += new FormClosingEventHandler(MainForm_FormClosing);
       Load += new EventHandler(MainForm_Load);
       ResumeLayout(false);
     }
@@ -2514,7 +2514,7 @@ namespace ActiveReports_Viewer.Views
       aboutForm.Show(this);
     }
 
-    private void OnViewClosing(object sender, FormClosingEventArgs e)
+    private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
     {
       // The last file name setting is cleared and saved on every close.
       Properties.Settings.Default.LastFileName = string.Empty;
